@@ -29,7 +29,6 @@ namespace IXVEVO.Vision.Dirctr.DNA.RestSvr
 
             _webHosterSrv = webHosterSrv;
             logEventSndr = new LoggerEventSvc();
-            logEventSndr.Reply += new LoggerEventHandler(OnReply);
         }
 
         public LoggerEventSvc EventSender

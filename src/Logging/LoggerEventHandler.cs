@@ -1,0 +1,4 @@
+namespace IXVEVO.Vision.Utils.Logging
+{
+    public delegate void LoggerEventHandler(object sender, LoggerEventArgs e);
+}
